@@ -1,0 +1,26 @@
+namespace TMPro.Examples
+{
+    using UnityEngine;
+    using UnityEngine.UI;
+
+    public class DropdownSample : MonoBehaviour
+    {
+        [SerializeField]
+        private TextMeshProUGUI text;
+
+        [SerializeField]
+        private TMP_Dropdown dropdownWithoutPlaceholder;
+
+        [SerializeField]
+        private TMP_Dropdown dropdownWithPlaceholder;
+
+        public void OnButtonClick()
+        {
+            // Only the placeholder dropdown is checked; -1 there means nothing has been chosen
+            // yet.
+            text.text = dropdownWithPlaceholder.value > -1
+                ? "Selected values:" + "\n" + dropdownWithoutPlaceholder.value + " - " + dropdownWithPlaceholder.value
+                : "Error: Please make a selection";
+        }
+    }
+}
