@@ -104,6 +104,13 @@ namespace UnityEngine
             foreach (var mb in Scripts()) mb.Send("OnDrawGizmos");
         }
 
+        /// <summary>An object of a loaded scene by name, active or not (active ones first).</summary>
+        public static GameObject Named(string name)
+        {
+            var found = objects.Where(g => g.name == name && Root(g).sceneData.loaded).ToArray();
+            return found.FirstOrDefault(g => g.activeInHierarchy) ?? found.FirstOrDefault();
+        }
+
         internal static bool Live(GameObject g) => !g.destroyed && g.activeInHierarchy && Root(g).sceneData.loaded;
 
         static GameObject Root(GameObject g)

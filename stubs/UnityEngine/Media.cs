@@ -45,21 +45,22 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         bool playing;
+        AudioClip shot;
         float oneShotEnd = -1f;
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
 
-        /// <summary>The clip of the last PlayOneShot, heard until its length has passed.</summary>
-        public AudioClip oneShot { get; private set; }
+        /// <summary>The clip of the last PlayOneShot while it is heard, until its length has passed.</summary>
+        public AudioClip oneShot => Time.time < oneShotEnd ? shot : null;
 
-        public bool isPlaying => playing || Time.time < oneShotEnd;
+        public bool isPlaying => playing || oneShot != null;
         public void Play() => playing = clip != null;
         public void Stop() => playing = false;
 
         public void PlayOneShot(AudioClip shot)
         {
-            oneShot = shot;
+            this.shot = shot;
             oneShotEnd = Time.time + shot.length;
         }
     }

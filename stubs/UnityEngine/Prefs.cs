@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -20,6 +21,7 @@ namespace UnityEngine
         }
 
         static Store store;
+        internal static readonly JsonSerializerOptions Plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         static string FilePath => Environment.GetEnvironmentVariable("PLAYERPREFS_FILE") is string p && p != "" ? p : "playerprefs.json";
 
@@ -43,7 +45,7 @@ namespace UnityEngine
             Data.strings.Remove(key);
         }
 
-        public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Data));
+        public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Data, Plain));
     }
 
     public static class JsonUtility
@@ -60,7 +62,7 @@ namespace UnityEngine
             var json = new JsonObject();
             foreach (var f in Fields(obj.GetType()))
                 json[f.Name] = JsonSerializer.SerializeToNode(f.GetValue(obj), f.FieldType);
-            return json.ToJsonString();
+            return json.ToJsonString(PlayerPrefs.Plain);
         }
 
         public static T FromJson<T>(string json)
