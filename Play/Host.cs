@@ -98,7 +98,8 @@ namespace Play
                 return;
             }
             g.transform.position = new Vector3(x, y, g.transform.position.z);
-            Frames(1);
+            Frames(2); // two frames always hold a fixed step, where physics sees the object's new place
+
         }
 
         /// <summary>What a player would see or hear of an object.</summary>
