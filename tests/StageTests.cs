@@ -32,6 +32,8 @@ public class StageTests : GameTest
 
         Do("move Player 44 3", "press Space", "press Space", "press Space");
         Assert.Equal(5, Ingame.PlayerJumpCount);
+        Do("move Player 0 3", "press Space", "press Space", "press Space");
+        Assert.Equal(6, Ingame.PlayerJumpCount);
     }
 
     [Fact]
@@ -139,7 +141,7 @@ public class StageTests : GameTest
     }
 
     [Fact]
-    public void MonstersHurtWithInvincibilityAndHazardsStrike()
+    public void MonstersAndBulletsHurtWithInvincibilityAndSkullsTilt()
     {
         PlayStage1();
         Do("move Player 30 0.5");
@@ -157,7 +159,8 @@ public class StageTests : GameTest
         Do("wait 1.5");
         Assert.Equal(2, Ingame.DamageTaken);
 
-        Do("move Player -20 0.5");
+        Do("move Player 93 0.5", "wait 3");
+        Assert.Equal(3, Ingame.DamageTaken);
         Assert.True(Active("restartPopup"));
         Assert.Equal(0f, Time.timeScale);
     }

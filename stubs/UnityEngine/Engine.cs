@@ -259,11 +259,11 @@ namespace UnityEngine
                 var top = c.stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
-                catch (Exception e) { Debug.LogError(e); more = false; c.stack.Clear(); }
+                catch (Exception e) { Debug.LogError(e); c.stack.Clear(); more = false; }
                 if (c.done) return;
                 if (!more)
                 {
-                    c.stack.Pop();
+                    if (c.stack.Count > 0) c.stack.Pop();
                     if (c.stack.Count == 0) { c.done = true; c.owner.routines.Remove(c); }
                     continue;
                 }

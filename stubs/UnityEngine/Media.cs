@@ -27,11 +27,10 @@ namespace UnityEngine
         public bool flipX, flipY;
     }
 
+    /// <summary>Nothing animates: parameters are taken and dropped.</summary>
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
+        public void SetBool(string name, bool value) { }
     }
 
     public class AudioClip : Object
