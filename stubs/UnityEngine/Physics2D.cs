@@ -141,6 +141,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             var colliders = Engine.Find<Collider2D>().Where(InSimulation).ToArray();
+            var bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
             foreach (var body in Engine.Find<Rigidbody2D>().Where(b => b.simulated).ToArray())
             {
                 Vector2 next;
@@ -152,9 +153,9 @@ namespace UnityEngine
                 }
                 body.force = Vector2.zero;
                 body.position = next;
-                foreach (var own in colliders.Where(c => !c.isTrigger && c.attachedRigidbody == body))
+                foreach (var own in colliders.Where(c => !c.isTrigger && bodyOf[c] == body))
                     foreach (var other in colliders)
-                        if (!other.isTrigger && other.attachedRigidbody != body) PushOut(body, own, other);
+                        if (!other.isTrigger && bodyOf[other] != body) PushOut(body, own, other);
             }
 
             var nowTriggers = new HashSet<(Collider2D, Collider2D)>();
@@ -163,7 +164,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    Rigidbody2D ba = a.attachedRigidbody, bb = b.attachedRigidbody;
+                    Rigidbody2D ba = bodyOf[a], bb = bodyOf[b];
                     if ((ba == null && bb == null) || ba == bb) continue;
                     var (ox, oy) = Overlap(a.bounds, b.bounds);
                     if (a.isTrigger || b.isTrigger) { if (ox > 0 && oy > 0) nowTriggers.Add((a, b)); }
