@@ -50,7 +50,7 @@ namespace Play
                 case "press": Key(arg, k => { Input.SetKey(k, true); Frames(1); Input.SetKey(k, false); }); break;
                 case "hold": Key(arg, k => { Input.SetKey(k, true); Frames(1); }); break;
                 case "release": Key(arg, k => { Input.SetKey(k, false); Frames(1); }); break;
-                case "wait" when Number(rest == "" ? arg : arg + rest, out float s): Wait(s); break;
+                case "wait" when Number(arg, out float s): Wait(s); break;
                 case "move": Move(arg, rest); break;
                 case "show": Show(arg); break;
                 case "gizmos": Engine.DrawGizmos(); break;
@@ -99,7 +99,6 @@ namespace Play
             }
             g.transform.position = new Vector3(x, y, g.transform.position.z);
             Frames(2); // two frames always hold a fixed step, where physics sees the object's new place
-
         }
 
         /// <summary>What a player would see or hear of an object.</summary>

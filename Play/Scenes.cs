@@ -70,7 +70,6 @@ namespace Play
         static GameObject Button(string name, Transform parent)
         {
             var g = Make(name, parent);
-            g.AddComponent<Image>();
             var controller = g.AddComponent<ButtonController>();
             g.AddComponent<Button>().onClick.AddListener(controller.OnClick);
             return g;
@@ -93,7 +92,7 @@ namespace Play
         static void Prefabs()
         {
             particles = new GameObject[7];
-            for (int i = 0; i < 7; i++) particles[i] = Sprite($"particle{i + 1}");
+            for (int i = 0; i < 7; i++) particles[i] = Make($"particle{i + 1}");
 
             bullet = Sprite("Bullet", tag: "Bullet");
             bullet.AddComponent<Bullet>();
@@ -104,21 +103,21 @@ namespace Play
             Body(bullet2, 0);
             Box(bullet2, 0.3f, 0.3f, true);
 
-            rock = Sprite("Rock");
+            rock = Make("Rock");
             rock.AddComponent<Rock>();
             Body(rock, 1);
             Box(rock, 1, 1, false);
 
-            ice = Sprite("Ice");
+            ice = Make("Ice");
             ice.AddComponent<IceEffect>();
             Box(ice, 4, 4, true);
 
-            item7 = Sprite("Item7");
+            item7 = Make("Item7");
             item7.AddComponent<Item7>().particle7Prefab = particles[6];
             Body(item7, 0);
             Box(item7, 0.5f, 0.5f, true);
 
-            killZone = Sprite("mobkillzone");
+            killZone = Make("mobkillzone");
             killZone.layer = LayerMask.NameToLayer("mobkillzone");
             killZone.AddComponent<mobkillzone>();
             Body(killZone, 0);
@@ -137,7 +136,7 @@ namespace Play
 
         static GameObject Pickup(string name, Transform parent, float x, float y)
         {
-            var g = Sprite(name, parent, x, y, tag: "item");
+            var g = Make(name, parent, x, y, tag: "item");
             Box(g, 0.5f, 0.5f, true);
             return g;
         }
@@ -175,6 +174,7 @@ namespace Play
             for (int i = 0; i < 4; i++)
             {
                 gm.stageSlots[i] = Button($"saveSlot{i + 1}", gm.savepopup.transform);
+                gm.stageSlots[i].AddComponent<Image>();
                 gm.saveSlotText[i] = Label($"saveSlotText{i + 1}", gm.stageSlots[i].transform).gameObject;
                 Button($"saveSlot{i + 1}Btn", gm.savepopup.transform);
             }
@@ -205,7 +205,6 @@ namespace Play
         static void LevelSelect()
         {
             var canvas = Make("levelselect");
-            canvas.AddComponent<Canvas>();
             for (int i = 1; i <= 8; i++)
             {
                 Button($"st{i}Btn", canvas.transform);
@@ -217,7 +216,7 @@ namespace Play
 
         static GameObject Ground(float from, float to)
         {
-            var g = Sprite("Ground", null, (from + to) / 2, -0.5f, tag: "TileBlock");
+            var g = Make("Ground", null, (from + to) / 2, -0.5f, tag: "TileBlock");
             g.layer = LayerMask.NameToLayer("TileMapGround");
             Box(g, to - from, 1, false);
             return g;
@@ -230,14 +229,13 @@ namespace Play
             Body(p, 1);
             p.AddComponent<Animator>();
             Box(p, 1, 1, false);
-            Sprite("ShieldParticle", p.transform, active: false);
+            Make("ShieldParticle", p.transform, active: false);
             return p;
         }
 
         static IngameController Ingame(GameObject player)
         {
             var g = Make("IngameController", tag: "IngameController");
-            g.AddComponent<Canvas>();
             var ingame = g.AddComponent<IngameController>();
             ingame.player = player;
             ingame.hearts = new GameObject[3];
@@ -272,15 +270,15 @@ namespace Play
             Ingame(Player(0));
             for (int i = 1; i <= 8; i++) Pickup($"item{i}", null, 8 + 2 * i, 0.5f);
 
-            var killzone = Sprite("killzone", null, -20, 0.5f, tag: "killzone");
+            var killzone = Make("killzone", null, -20, 0.5f, tag: "killzone");
             var spikes = killzone.AddComponent<PolygonCollider2D>();
             spikes.points = new[] { new Vector2(-1, -0.5f), new Vector2(1, -0.5f), new Vector2(0, 1) };
             spikes.isTrigger = true;
             Make("GizmoDrawer", null, -25, 0).AddComponent<GizmoDrawer>();
 
-            Box(Sprite("skull1", null, 30, 0.5f, tag: "debuff1"), 0.5f, 0.5f, true);
-            Box(Sprite("skull2", null, 34, 0.5f, tag: "debuff2"), 0.5f, 0.5f, true);
-            Box(Sprite("Liquid", null, 44, 2.5f, tag: "Liquid"), 8, 6, true);
+            Box(Make("skull1", null, 30, 0.5f, tag: "debuff1"), 0.5f, 0.5f, true);
+            Box(Make("skull2", null, 34, 0.5f, tag: "debuff2"), 0.5f, 0.5f, true);
+            Box(Make("Liquid", null, 44, 2.5f, tag: "Liquid"), 8, 6, true);
             Sprite("Fish", null, 44, 2).AddComponent<Fish>().radius = 2;
 
             Monster("Slime", null, 55, 0.5f).AddComponent<SlimeMover>();
@@ -299,7 +297,7 @@ namespace Play
             spawner.fireRate = 2;
             spawner.launchForce = 2;
 
-            var platform = Sprite("MovingPlatform", null, 120, 2);
+            var platform = Make("MovingPlatform", null, 120, 2);
             platform.layer = LayerMask.NameToLayer("TileMapGround");
             Box(platform, 2, 0.5f, false);
             platform.AddComponent<BlockMover>();
@@ -311,10 +309,10 @@ namespace Play
             Box(top, 1.8f, 0.3f, true);
             top.AddComponent<FadeBlockChild>();
 
-            var wall = Sprite("Wall", null, 140, 1, tag: "TileBlock");
+            var wall = Make("Wall", null, 140, 1, tag: "TileBlock");
             wall.layer = LayerMask.NameToLayer("TileMapGround");
             Box(wall, 1, 2, false);
-            Box(Sprite("Finish", null, 160, 1, tag: "Finish"), 1, 2, true);
+            Box(Make("Finish", null, 160, 1, tag: "Finish"), 1, 2, true);
         }
 
         /// <summary>The boss stage: the fight starts at BossPoint; every BossController field is wired.</summary>
@@ -327,13 +325,13 @@ namespace Play
             Box(boss.BossPoint, 1, 2, true);
             boss.Boss = Sprite("Boss", null, 4.5f, 6, active: false);
             boss.BossTimer = Label("BossTimer", boss.transform, "03:00");
-            boss.handroad1 = Sprite("handroad1", null, 0, 0.5f, false, "Monster");
-            boss.handroad2 = Sprite("handroad2", null, 9.5f, 0.5f, false, "Monster");
-            boss.handroad3 = Sprite("handroad3", null, 4.5f, 5, false, "Monster");
+            boss.handroad1 = Make("handroad1", null, 0, 0.5f, false, "Monster");
+            boss.handroad2 = Make("handroad2", null, 9.5f, 0.5f, false, "Monster");
+            boss.handroad3 = Make("handroad3", null, 4.5f, 5, false, "Monster");
             var hands = new GameObject[4];
             for (int i = 0; i < 4; i++)
             {
-                hands[i] = Sprite($"hand{i + 1}", null, 0, 12, false, "Monster");
+                hands[i] = Make($"hand{i + 1}", null, 0, 12, false, "Monster");
                 Box(hands[i], 1, 1, true);
             }
             boss.hand1 = hands[0]; boss.hand2 = hands[1]; boss.hand3 = hands[2]; boss.hand4 = hands[3];
@@ -363,9 +361,7 @@ namespace Play
             var fields = new Dictionary<string, object> { ["text"] = Label("Text", null), ["dropdownWithoutPlaceholder"] = plain, ["dropdownWithPlaceholder"] = withPlaceholder };
             foreach (var f in fields)
                 typeof(DropdownSample).GetField(f.Key, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sample, f.Value);
-            var button = Make("Button");
-            button.AddComponent<Image>();
-            button.AddComponent<Button>().onClick.AddListener(sample.OnButtonClick);
+            Make("Button").AddComponent<Button>().onClick.AddListener(sample.OnButtonClick);
         }
     }
 }

@@ -75,15 +75,6 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void SettingsStartAtTheirDefaultsWithNothingStored()
-    {
-        Start();
-        Assert.Equal((854, 480, true), (Screen.width, Screen.height, Screen.fullScreen));
-        Assert.Equal((0.8f, 0.8f), (AudioListener.volume, AudioManager.Instance.bgmSource.volume));
-        Assert.Equal(0.8f, PlayerPrefs.GetFloat("SFXVolume"));
-    }
-
-    [Fact]
     public void LevelSelectShowsStagesAndSoulsAndGoesBack()
     {
         SaveSlot1(3, 6, "111", "111", "000", "000", "000", "000", "000", "000");

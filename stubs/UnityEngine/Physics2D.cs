@@ -34,10 +34,9 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
 
         internal abstract Vector3 WorldSize();
-        public virtual Bounds bounds => new Bounds(transform.TransformPoint(offset), WorldSize());
+        public virtual Bounds bounds => new Bounds(transform.position, WorldSize());
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
     }
 
@@ -75,7 +74,7 @@ namespace UnityEngine
             get
             {
                 if (points.Length == 0) return new Bounds(transform.position, Vector3.zero);
-                var w = points.Select(p => transform.TransformPoint(p + offset)).ToArray();
+                var w = points.Select(p => transform.TransformPoint(p)).ToArray();
                 float x0 = w.Min(p => p.x), x1 = w.Max(p => p.x), y0 = w.Min(p => p.y), y1 = w.Max(p => p.y);
                 return new Bounds(new Vector3((x0 + x1) / 2, (y0 + y1) / 2, 0), new Vector3(x1 - x0, y1 - y0, 0));
             }
@@ -84,21 +83,18 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
-        public Vector2 point;
         public Vector2 normal;
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
         public ContactPoint2D[] contacts { get; internal set; }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
     }
 
@@ -214,7 +210,7 @@ namespace UnityEngine
             Bounds a = receiver.bounds, b = other.bounds;
             var (ox, oy) = Overlap(a, b);
             var normal = ox < oy ? new Vector2(a.center.x >= b.center.x ? 1 : -1, 0) : new Vector2(0, a.center.y >= b.center.y ? 1 : -1);
-            return new Collision2D { collider = other, contacts = new[] { new ContactPoint2D { point = (a.center + b.center) * 0.5f, normal = normal } } };
+            return new Collision2D { collider = other, contacts = new[] { new ContactPoint2D { normal = normal } } };
         }
 
         static void Send(Collider2D to, string message, object arg)
@@ -232,7 +228,7 @@ namespace UnityEngine
                 var b = c.bounds;
                 float t0 = 0, t1 = distance;
                 if (!Slab(origin.x, direction.x, b.min.x, b.max.x, ref t0, ref t1) || !Slab(origin.y, direction.y, b.min.y, b.max.y, ref t0, ref t1)) continue;
-                if (t0 < hit.distance) hit = new RaycastHit2D { collider = c, distance = t0, point = origin + direction * t0 };
+                if (t0 < hit.distance) hit = new RaycastHit2D { collider = c, distance = t0 };
             }
             return hit.collider == null ? new RaycastHit2D() : hit;
         }
