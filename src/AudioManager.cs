@@ -48,6 +48,7 @@ public class AudioManager : MonoBehaviour
     void CreateNewSFXSource()
     {
         AudioSource source = gameObject.AddComponent<AudioSource>();
+        if (sfxSources.Count > 0) source.volume = sfxSources[0].volume; // the effects volume last set
         sfxSources.Add(source);
         availableSfxSources.Enqueue(source);
     }
@@ -133,8 +134,8 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only sources that exist now are changed; sources created later by pool growth start at the
-    /// default volume.
+    /// Changes the sources that exist now; sources created later by pool growth take the same
+    /// volume.
     /// </summary>
     public void SetSFXVolume(float volume)
     {

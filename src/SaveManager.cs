@@ -91,6 +91,7 @@ public static class SaveManager
         Debug.Log("@@@@@@@@@save your data@@@@@@@@@@");
         Debug.Log(string.Format("slot{0} / your data{1}/{2}",slot, data.PlayerName, data.Level));
         Debug.Log("@@@@@@@@@save your data@@@@@@@@@@");
+        data.lastSaveTime = DateTime.Now;
         string json = JsonUtility.ToJson(data);
         // Key is PlayerData_ plus the slot number, e.g. slot 0 uses PlayerData_0.
         PlayerPrefs.SetString($"PlayerData_{slot}", json);

@@ -198,12 +198,14 @@ public class StageTests : GameTest
     public void FinishSavesTheLevelAndAwardsSoulsOnce()
     {
         PlayStage1();
+        var made = SaveManager.Load(0).lastSaveTime;
         Do("move Player 160 0.5");
         Assert.True(Active("clearPopup"));
         Assert.Equal(0f, Time.timeScale);
         Assert.Contains(AudioManager.Instance.sfxSources, s => s.oneShot?.name == "clear");
         var saved = SaveManager.Load(0);
         Assert.Equal((1, 2, "011"), (saved.Level, saved.SoulCount, saved.SoulStages[0]));
+        Assert.True(saved.lastSaveTime > made);
 
         Do("click clearRestartBtn");
         Assert.False(Active("clearPopup"));
@@ -272,6 +274,7 @@ public class StageTests : GameTest
     [Fact]
     public void EachSceneHasItsMusicAndEffectsGetMoreSources()
     {
+        PlayerPrefs.SetFloat("SFXVolume", 0.5f);
         SaveSlot1(8, 0);
         Start();
         var audio = AudioManager.Instance;
@@ -290,7 +293,7 @@ public class StageTests : GameTest
         int sources = audio.sfxSources.Count;
         for (int i = 0; i <= sources; i++) audio.PlaySFX("jump1");
         Assert.Equal(sources + 1, audio.sfxSources.Count);
-        Assert.All(audio.sfxSources, s => Assert.Equal("jump1", s.oneShot?.name));
+        Assert.All(audio.sfxSources, s => Assert.Equal(("jump1", 0.5f), (s.oneShot?.name, s.volume)));
         Do("wait 1.1");
         audio.PlaySFX("jump2");
         Assert.Equal(sources + 1, audio.sfxSources.Count);
