@@ -263,12 +263,20 @@ namespace Play
             return ingame;
         }
 
-        /// <summary>Stage1 to Stage7: one of each piece, apart along x (the README lists where).</summary>
+        /// <summary>
+        /// Stage1 to Stage7: one of each piece, and the more pickups and skulls that the soul conditions
+        /// count, apart along x (the README lists where).
+        /// </summary>
         static void Stage()
         {
             Ground(-30, 170);
             Ingame(Player(0));
             for (int i = 1; i <= 8; i++) Pickup($"item{i}", null, 8 + 2 * i, 0.5f);
+            // Enough dashes, kill zones and skulls that every soul condition can be met in one run.
+            for (int i = 0; i < 9; i++) Pickup("item5", null, 27 + 4 * i, 0.5f);
+            Pickup("item2", null, 65, 0.5f);
+            Pickup("item2", null, 73, 0.5f);
+            for (int i = 0; i < 5; i++) Box(Make($"skull{i + 1}", null, 30 + 4 * i, 0.5f, tag: i % 2 == 0 ? "debuff1" : "debuff2"), 0.5f, 0.5f, true);
 
             var killzone = Make("killzone", null, -20, 0.5f, tag: "killzone");
             var spikes = killzone.AddComponent<PolygonCollider2D>();
@@ -276,8 +284,6 @@ namespace Play
             spikes.isTrigger = true;
             Make("GizmoDrawer", null, -25, 0).AddComponent<GizmoDrawer>();
 
-            Box(Make("skull1", null, 30, 0.5f, tag: "debuff1"), 0.5f, 0.5f, true);
-            Box(Make("skull2", null, 34, 0.5f, tag: "debuff2"), 0.5f, 0.5f, true);
             Box(Make("Liquid", null, 44, 2.5f, tag: "Liquid"), 8, 6, true);
             Sprite("Fish", null, 44, 2).AddComponent<Fish>().radius = 2;
 
