@@ -264,7 +264,7 @@ namespace Play
         }
 
         /// <summary>
-        /// Stage1 to Stage7: one of each piece, and the more pickups and skulls that the soul conditions
+        /// Stage1 to Stage7: one of each piece, and the extra pickups and skulls that the soul conditions
         /// count, apart along x (the README lists where).
         /// </summary>
         static void Stage()
