@@ -22,6 +22,12 @@ public class BlockMover : MonoBehaviour
         startX = transform.position.x;
         startY = transform.position.y;
 
+        if (range <= 0)
+        {
+            Debug.LogWarning($"Range is set to {range}. Block will not move.");
+            return;
+        }
+
         if (isVertical)
         {
             StartCoroutine(MoveUp());

@@ -18,6 +18,12 @@ public class FlyMover : MonoBehaviour
         startX = transform.position.x;
         startY = transform.position.y;
         spriteRenderer = GetComponent<SpriteRenderer>();
+        if (range <= 0)
+        {
+            Debug.LogWarning($"Range is set to {range}. Fly will not move.");
+            return;
+        }
+
         if (isVertical)
         {
             StartCoroutine(MoveUp());

@@ -22,6 +22,12 @@ public class FlyMover2 : MonoBehaviour
         startX = transform.position.x;
         startY = transform.position.y;
         spriteRenderer = GetComponent<SpriteRenderer>();
+        if (range <= 0)
+        {
+            Debug.LogWarning($"Range is set to {range}. Fly will not move.");
+            return;
+        }
+
         if (isVertical)
         {
             StartCoroutine(MoveUp());
@@ -49,6 +55,7 @@ public class FlyMover2 : MonoBehaviour
         // wherever it ended up.
         startX = transform.position.x;
         startY = transform.position.y;
+        if (range <= 0) return;
         if (isVertical)
         {
             StartCoroutine(MoveUp());

@@ -139,8 +139,9 @@ public class GameManager : MonoBehaviour
             // 배경 이미지를 살짝 확대하여 여백 없이 덮도록 설정
             float scaleFactor = 1.1f; // 10% 크게
             // With stretched anchors, sizeDelta is added to the parent rect's size and replaces
-            // the zero offsets set above. The rect grows around its pivot.
-            bgRectTransform.sizeDelta = new Vector2(Screen.width * scaleFactor, Screen.height * scaleFactor);
+            // the zero offsets set above, so only the extra 10% goes there. The rect grows around
+            // its pivot.
+            bgRectTransform.sizeDelta = new Vector2(Screen.width * (scaleFactor - 1), Screen.height * (scaleFactor - 1));
         }
     }
 
@@ -149,8 +150,9 @@ public class GameManager : MonoBehaviour
         if (scene.name == "LevelSelect")
         {
             Debug.Log($"stageButtonLeve={activeSaveSlot }");
-            // playerLevel is only raised to the saved level here, never lowered.
-            var stageButtonLeve = SaveManager.Load(activeSaveSlot-1).Level;
+            // playerLevel is only raised to the saved level here, never lowered; a slot with no
+            // save counts as level 0.
+            var stageButtonLeve = SaveManager.Load(activeSaveSlot-1)?.Level ?? 0;
             if (playerLevel < stageButtonLeve) { playerLevel = stageButtonLeve; }
 
             LoadButtons();

@@ -28,9 +28,9 @@ public class IceEffect : MonoBehaviour
             {
                 // Turning off simulation freezes the bullet in place without destroying it.
                 rb.simulated = false;
-                // This coroutine runs on the ice object, which is destroyed after five seconds, so
-                // a bullet frozen late may never resume.
-                StartCoroutine(ResumePhysicsAfterDelay(rb, 5f));
+                // The coroutine runs on the bullet, so it outlives the ice object, which is
+                // destroyed after five seconds.
+                rb.GetComponent<MonoBehaviour>().StartCoroutine(ResumePhysicsAfterDelay(rb, 5f));
             }
         }
     }

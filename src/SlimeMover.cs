@@ -16,9 +16,9 @@ public class SlimeMover : MonoBehaviour
         startX = transform.position.x;
         spriteRenderer = GetComponent<SpriteRenderer>();
 
-        if (range == 0)
+        if (range <= 0)
         {
-            Debug.LogWarning("Range is set to 0. Slime will not move.");
+            Debug.LogWarning($"Range is set to {range}. Slime will not move.");
             return;
         }
 

@@ -67,6 +67,9 @@ public class MenuTests : GameTest
         Assert.Equal(0.5f, AudioManager.Instance.bgmSource.volume);
         Assert.All(AudioManager.Instance.sfxSources, s => Assert.Equal(0.2f, s.volume));
         Assert.Equal(0, Get<TMP_Dropdown>("resolutionDropdown").value);
+        var background = Get<RectTransform>("background").sizeDelta;
+        Assert.Equal(192f, background.x, 2);
+        Assert.Equal(108f, background.y, 2);
 
         Do("click setBtn", "click settingResetButton");
         Assert.Equal((854, 480, true), (Screen.width, Screen.height, Screen.fullScreen));
@@ -89,6 +92,11 @@ public class MenuTests : GameTest
         Assert.True(Active("startBtn"));
         Assert.Null(Go("st1Btn"));
         Assert.Equal((-1, 0, -1), (GameManager.Instance.activeSaveSlot, GameManager.Instance.playerLevel, GameManager.Instance.currentStage));
+
+        Do("click startBtn", "click saveSlot2");
+        GameManager.Instance.LoadSceneAdditively("LevelSelect");
+        host.Frames(1);
+        Assert.True(Active("st1Btn") && !Active("st2Btn"));
     }
 
     [Fact]

@@ -100,6 +100,20 @@ public class StageTests : GameTest
     }
 
     [Fact]
+    public void IceLetsEachBulletGoFiveSecondsAfterItFroze()
+    {
+        PlayStage1();
+        Object.FindObjectOfType<FixedMonster>().bulletPrefab.GetComponent<Bullet>().lifeTime = 20;
+        Do("move Player 93 0.5");
+        Use(6);
+        Do("move Player 5 0.5", "wait 4");
+        System.Func<Rigidbody2D[]> frozen = () => Object.FindObjectsOfType<Rigidbody2D>().Where(b => b.name == "Bullet(Clone)" && !b.simulated).ToArray();
+        Assert.True(frozen().Length > 1);
+        Do("wait 6.5");
+        Assert.Empty(frozen());
+    }
+
+    [Fact]
     public void TheInventoryHoldsFourAndIgnoresEmptyOrMissingSlots()
     {
         PlayStage1();
@@ -192,6 +206,22 @@ public class StageTests : GameTest
         var left = Pos("Fly2");
         Do("wait 0.3");
         Assert.True(Pos("Fly2").y == left.y && Pos("Fly2").x != left.x);
+    }
+
+    [Fact]
+    public void PatrolsWithoutAPositiveRangeStayPut()
+    {
+        Start();
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name != "Stage1") return;
+            Get<SlimeMover>("Slime").range = -2;
+            Get<FlyMover>("Fly").range = 0;
+            Get<FlyMover2>("Fly2").range = -1;
+            Get<BlockMover>("MovingPlatform").range = -2;
+        };
+        Do("click startBtn", "click saveSlot1", "click startPopupStartBtn", "click st1Btn", "wait 1");
+        Assert.Equal(new[] { 55f, 65f, 75f, 120f }, new[] { "Slime", "Fly", "Fly2", "MovingPlatform" }.Select(n => Pos(n).x));
     }
 
     [Fact]
