@@ -33,9 +33,9 @@ public class Bullet2 : MonoBehaviour
             // 현재 이동 방향이 존재한다면, 해당 방향을 기준으로 회전
             if (rb.velocity.sqrMagnitude > 0.01f)
             {
-                // The angle turns the local right axis toward the velocity. A shot launched along
-                // up therefore swings 90 degrees over its first frames.
-                float angle = Mathf.Atan2(rb.velocity.y, rb.velocity.x) * Mathf.Rad2Deg; // 각도 계산
+                // The angle, less 90 degrees, turns the local up axis, along which the shot was
+                // launched, toward the velocity.
+                float angle = Mathf.Atan2(rb.velocity.y, rb.velocity.x) * Mathf.Rad2Deg - 90f; // 각도 계산
                 Quaternion targetRotation = Quaternion.Euler(new Vector3(0, 0, angle));  // 회전 목표 설정
 
                 // 부드럽게 회전하기 위해 Lerp 사용

@@ -61,9 +61,9 @@ public class FadeBlock : MonoBehaviour
         while (elapsedTime < fadeDuration)
         {
             elapsedTime += Time.deltaTime;
-            // On the last frame elapsedTime can pass fadeDuration. Lerp clamps, so alpha never
-            // goes below 0.
-            float fadeAmount = Mathf.Lerp(1f, 0f, elapsedTime / fadeDuration);
+            // Fades from the original alpha. On the last frame elapsedTime can pass fadeDuration.
+            // Lerp clamps, so alpha never goes below 0.
+            float fadeAmount = Mathf.Lerp(originalColor.a, 0f, elapsedTime / fadeDuration);
             spriteRenderer.color = new Color(originalColor.r, originalColor.g, originalColor.b, fadeAmount);
             yield return null;
         }

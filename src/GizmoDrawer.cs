@@ -21,8 +21,8 @@ public class GizmoDrawer : MonoBehaviour
         var circleColliders = FindObjectsOfType<CircleCollider2D>();
         foreach (CircleCollider2D collider in circleColliders)
         {
-            // Uses the unscaled local radius, so the drawn circle ignores transform scale.
-            Gizmos.DrawWireSphere(collider.bounds.center, collider.radius);
+            // The bounds' half width is the radius scaled by the transform, as the collider is.
+            Gizmos.DrawWireSphere(collider.bounds.center, collider.bounds.extents.x);
         }
 
         // PolygonCollider2D에 대한 기즈모 그리기
@@ -36,7 +36,7 @@ public class GizmoDrawer : MonoBehaviour
             // 월드 좌표로 변환
             for (int i = 0; i < points.Length; i++)
             {
-                worldPoints[i] = collider.transform.TransformPoint(points[i]);
+                worldPoints[i] = collider.transform.TransformPoint(points[i] + collider.offset);
             }
 
             // 각 점을 선으로 연결

@@ -75,7 +75,7 @@ public class PlayerController : MonoBehaviour
         // Adds the path length of every physics step, including falls and dives, to
         // DistanceTraveled.
         float distanceMoved = Vector3.Distance(lastPosition, transform.position);
-        ingameController.DistanceTraveled += distanceMoved;
+        if (ingameController != null) ingameController.DistanceTraveled += distanceMoved;
         lastPosition = transform.position;
 
         float h = Input.GetAxis("Horizontal");
@@ -126,10 +126,8 @@ public class PlayerController : MonoBehaviour
                 {
                     if (shieldActive)
                     {
-                        // DeactivateShield also starts ActivateTemporaryInvincibility, so two
-                        // copies run here and each clears isInvincible when it finishes.
+                        // DeactivateShield also starts ActivateTemporaryInvincibility.
                         DeactivateShield();
-                        StartCoroutine(ActivateTemporaryInvincibility());
                     }
                     else
                     {
@@ -169,7 +167,7 @@ public class PlayerController : MonoBehaviour
         // and not counted.
         if (Input.GetButtonDown("Jump") && (isGrounded || isInLiquid || jumpCount < 1)) // 액체 구간이나 첫 번째 점프를 허용
         {
-            ingameController.PlayerJumpCount++;
+            if (ingameController != null) ingameController.PlayerJumpCount++;
             if (!isInLiquid)
             {
                 jumpCount++;
@@ -313,7 +311,6 @@ public class PlayerController : MonoBehaviour
                 if (shieldActive)
                 {
                     DeactivateShield();
-                    StartCoroutine(ActivateTemporaryInvincibility());
                 }
                 else
                 {

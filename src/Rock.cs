@@ -10,11 +10,12 @@ public class Rock : MonoBehaviour
     }
 
     /// <summary>
-    /// Every destruction spawns the particle, including the 8-second timeout.
+    /// Every destruction spawns the particle, including the 8-second timeout, but not the
+    /// teardown when its scene unloads or the application quits.
     /// </summary>
     void OnDestroy()
     {
-        if (destructionParticlePrefab != null)
+        if (destructionParticlePrefab != null && gameObject.scene.isLoaded)
         {
             Instantiate(destructionParticlePrefab, transform.position, Quaternion.identity);
         }

@@ -16,8 +16,6 @@ public class RockSpawner : MonoBehaviour
     void Start()
     {
         spriteRenderer = GetComponent<SpriteRenderer>();
-        // Captured once, so moving the spawner after Start does not move where rocks appear.
-        firePoint = transform.position + new Vector3(0f, 0.2f, 0f);
     }
 
     void Update()
@@ -33,6 +31,8 @@ public class RockSpawner : MonoBehaviour
     void Shoot()
     {
         Vector3 fireDirection;
+        // Taken at each shot, so rocks appear at the spawner wherever it has moved.
+        firePoint = transform.position + new Vector3(0f, 0.2f, 0f);
 
         if (spriteRenderer.flipX)
         {

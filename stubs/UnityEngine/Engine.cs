@@ -113,7 +113,7 @@ namespace UnityEngine
 
         internal static bool Live(GameObject g) => !g.destroyed && g.activeInHierarchy && Root(g).sceneData.loaded;
 
-        static GameObject Root(GameObject g)
+        internal static GameObject Root(GameObject g)
         {
             var t = g.transform;
             while (t.parent != null) t = t.parent;
@@ -306,8 +306,8 @@ namespace UnityEngine
         static void Unload(SceneData data)
         {
             if (!scenes.Remove(data)) return;
-            foreach (var g in objects.ToArray()) if (g.sceneData == data && g.transform.parent == null) DestroyNow(g);
             data.loaded = false;
+            foreach (var g in objects.ToArray()) if (g.sceneData == data && g.transform.parent == null) DestroyNow(g);
         }
     }
 

@@ -34,9 +34,10 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
+        public Vector2 offset;
 
         internal abstract Vector3 WorldSize();
-        public virtual Bounds bounds => new Bounds(transform.position, WorldSize());
+        public virtual Bounds bounds => new Bounds(transform.TransformPoint(offset), WorldSize());
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
     }
 
@@ -74,7 +75,7 @@ namespace UnityEngine
             get
             {
                 if (points.Length == 0) return new Bounds(transform.position, Vector3.zero);
-                var w = points.Select(p => transform.TransformPoint(p)).ToArray();
+                var w = points.Select(p => transform.TransformPoint(p + offset)).ToArray();
                 float x0 = w.Min(p => p.x), x1 = w.Max(p => p.x), y0 = w.Min(p => p.y), y1 = w.Max(p => p.y);
                 return new Bounds(new Vector3((x0 + x1) / 2, (y0 + y1) / 2, 0), new Vector3(x1 - x0, y1 - y0, 0));
             }

@@ -11,6 +11,7 @@ namespace UnityEngine.SceneManagement
         readonly Engine.SceneData data;
         internal Scene(Engine.SceneData data) { this.data = data; }
         public string name => data?.name;
+        public bool isLoaded => data != null && data.loaded;
     }
 
     public class AsyncOperation : YieldInstruction { }
