@@ -435,11 +435,11 @@ public class PlayerController : MonoBehaviour
     void CheckGround()
     {
         // Rays at x, x - 0.3 and x + 0.3 keep the player grounded while standing on a ledge edge.
-        RaycastHit2D hitLeft = Physics2D.Raycast(transform.position, Vector2.down, raycastDistance, LayerMask.GetMask("TileMapGround"));
-        RaycastHit2D hitRight = Physics2D.Raycast(new Vector2(transform.position.x - 0.3f, transform.position.y), Vector2.down, raycastDistance, LayerMask.GetMask("TileMapGround"));
-        RaycastHit2D hitLeftSide = Physics2D.Raycast(new Vector2(transform.position.x + 0.3f, transform.position.y), Vector2.down, raycastDistance, LayerMask.GetMask("TileMapGround"));
+        RaycastHit2D hitCenter = Physics2D.Raycast(transform.position, Vector2.down, raycastDistance, LayerMask.GetMask("TileMapGround"));
+        RaycastHit2D hitLeft = Physics2D.Raycast(new Vector2(transform.position.x - 0.3f, transform.position.y), Vector2.down, raycastDistance, LayerMask.GetMask("TileMapGround"));
+        RaycastHit2D hitRight = Physics2D.Raycast(new Vector2(transform.position.x + 0.3f, transform.position.y), Vector2.down, raycastDistance, LayerMask.GetMask("TileMapGround"));
 
-        if (hitLeft.collider != null || hitRight.collider != null || hitLeftSide.collider != null)
+        if (hitCenter.collider != null || hitLeft.collider != null || hitRight.collider != null)
         {
             isGrounded = true;
             // Landing restores the extra jump.
