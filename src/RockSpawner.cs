@@ -30,23 +30,23 @@ public class RockSpawner : MonoBehaviour
 
     void Shoot()
     {
-        Vector3 fireDirection;
+        Vector3 spawnPosition;
         // Taken at each shot, so rocks appear at the spawner wherever it has moved.
         firePoint = transform.position + new Vector3(0f, 0.2f, 0f);
 
         if (spriteRenderer.flipX)
         {
             // The spawn point is shifted offset units toward the facing side.
-            fireDirection = firePoint - new Vector3(offset, 0f, 0f);
+            spawnPosition = firePoint - new Vector3(offset, 0f, 0f);
         }
         else
         {
-            fireDirection = firePoint + new Vector3(offset, 0f, 0f);
+            spawnPosition = firePoint + new Vector3(offset, 0f, 0f);
         }
 
         Vector3 launchDirection = (spriteRenderer.flipX) ? Vector3.left : Vector3.right;
 
-        GameObject rockInstance = Instantiate(rockPrefab, fireDirection, Quaternion.identity);
+        GameObject rockInstance = Instantiate(rockPrefab, spawnPosition, Quaternion.identity);
         Rigidbody2D rb = rockInstance.GetComponent<Rigidbody2D>();
 
         if (rb != null)
