@@ -152,8 +152,8 @@ public class GameManager : MonoBehaviour
             Debug.Log($"stageButtonLeve={activeSaveSlot }");
             // playerLevel is only raised to the saved level here, never lowered; a slot with no
             // save counts as level 0.
-            var stageButtonLeve = SaveManager.Load(activeSaveSlot-1)?.Level ?? 0;
-            if (playerLevel < stageButtonLeve) { playerLevel = stageButtonLeve; }
+            var savedLevel = SaveManager.Load(activeSaveSlot-1)?.Level ?? 0;
+            if (playerLevel < savedLevel) { playerLevel = savedLevel; }
 
             LoadButtons();
             UpdateButtonVisibility();
@@ -317,7 +317,7 @@ public class GameManager : MonoBehaviour
 
             // PlayerData 불러오기
             pd[i] = SaveManager.Load(i);
-            string textTime = $"<size=120%>save{i + 1}</size>";
+            string slotText = $"<size=120%>save{i + 1}</size>";
 
             // 텍스트 컴포넌트 체크
             TextMeshProUGUI textComponent = saveSlotText[i].GetComponent<TextMeshProUGUI>();
@@ -330,7 +330,7 @@ public class GameManager : MonoBehaviour
             if (pd[i] != null)
             {
                 Debug.Log($"pd[{i}] = {pd[i].PlayerName}/{pd[i].Level}/{pd[i].lastSaveTime}");
-                textTime += $"\n<size=100%>name:</size>\n<size=90%> {pd[i].PlayerName} </size>" +
+                slotText += $"\n<size=100%>name:</size>\n<size=90%> {pd[i].PlayerName} </size>" +
                             $"\n<size=100%>color:</size>\n<size=90%> {GetColorName(pd[i].Level)} </size>" +
                             $"\n<size=100%>date:</size>\n<size=90%> {pd[i].lastSaveTime.ToString("yy:MM:dd")}\n {pd[i].lastSaveTime.ToString("HH:mm")}</size>";
                 Debug.Log($"textTime={pd[i].lastSaveTime}");
@@ -351,7 +351,7 @@ public class GameManager : MonoBehaviour
             else
             {
                 Debug.Log($"pd[{i}] = not save");
-                textTime += "\n<size=100%>name:</size>\n<size=90%> empty</size>" +
+                slotText += "\n<size=100%>name:</size>\n<size=90%> empty</size>" +
                             "\n<size=100%>color:</size>\n<size=90%> black</size>" +
                             "\n<size=100%>date:</size>\n<size=90%> x</size>";
 
@@ -367,8 +367,8 @@ public class GameManager : MonoBehaviour
                 }
             }
 
-            // 텍스트 컴포넌트에 textTime 설정
-            textComponent.text = textTime;
+            // 텍스트 컴포넌트에 slotText 설정
+            textComponent.text = slotText;
         }
     }
 
