@@ -15,7 +15,7 @@ public class Bullet2 : MonoBehaviour
         if (rb != null)
         {
             // Launched along local up, unlike Bullet, which uses local right.
-            Vector2 direction = (Vector2)transform.up;
+            Vector2 direction = transform.up;
             rb.velocity = direction * speed;
         }
         else

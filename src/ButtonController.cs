@@ -166,7 +166,7 @@ public class ButtonController : MonoBehaviour
                 // Character 2 of "stNBtn" is the stage digit N.
                 if (int.TryParse(buttonName.Substring(2, 1), out int indexOfStage))
                 {
-                    gameManager.currentStage = int.Parse(buttonName.Substring(2, 1));
+                    gameManager.currentStage = indexOfStage;
                     string sceneName = "Stage" + gameManager.currentStage.ToString();
 
                     // 레벨선택창 Unload 후 해당 스테이지 Additive

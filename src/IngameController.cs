@@ -16,7 +16,7 @@ public class IngameController : MonoBehaviour
     /// <summary>
     /// A slot value of zero means empty; values 1 to 8 are item types.
     /// </summary>
-    private int[] items = new int[4];
+    private int[] items = new int[MaxItems];
 
     // 필요한 변수들
     private int maxHP;
