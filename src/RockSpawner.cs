@@ -11,7 +11,6 @@ public class RockSpawner : MonoBehaviour
     public float launchForce = 10f;
     private float nextFireTime;
     private SpriteRenderer spriteRenderer;
-    private Vector3 firePoint;
 
     void Start()
     {
@@ -32,7 +31,7 @@ public class RockSpawner : MonoBehaviour
     {
         Vector3 spawnPosition;
         // Taken at each shot, so rocks appear at the spawner wherever it has moved.
-        firePoint = transform.position + new Vector3(0f, 0.2f, 0f);
+        Vector3 firePoint = transform.position + new Vector3(0f, 0.2f, 0f);
 
         if (spriteRenderer.flipX)
         {
